@@ -1,0 +1,50 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace Carousel
+{
+	public partial class App : global::Xamarin.Forms.Application
+	{
+		MainPage webView;
+		
+		public App ()
+		{
+			InitializeComponent ();
+			
+			webView = new MainPage () {
+				Title = "Carousel"
+			};
+			
+			// Only iOS gets a navigation bar with a Back item; elsewhere the hardware back button
+			// covers this.
+			MainPage = Device.RuntimePlatform == "iOS"
+				? new NavigationPage (webView) {
+					BarBackgroundColor = Color.FromHex ("#101010"),
+					BarTextColor = Color.White,
+					ToolbarItems = {
+						new ToolbarItem ("Back", "", () => {
+							// This moves back in browser history, not the page stack.
+							webView.Browser.GoBack ();
+						}, ToolbarItemOrder.Default)
+					}
+				}
+				: (Page)webView;
+		}
+		
+		protected override void OnAppLinkRequestReceived (Uri uri)
+		{
+			webView.Browser.Source = uri.AbsoluteUri;
+			base.OnAppLinkRequestReceived (uri);
+		}
+		
+		protected override void OnStart ()
+		{
+		}
+		protected override void OnSleep ()
+		{
+		}
+		protected override void OnResume ()
+		{
+		}
+	}
+}
