@@ -130,6 +130,10 @@ namespace Carousel.Droid
                         captureIntent = null;
                     }
                 }
+                else
+                {
+                    captureIntent = null;
+                }
             }
 
             Android.Content.Intent fileIntent = new Android.Content.Intent(Android.Content.Intent.ActionPick, Android.Provider.MediaStore.Images.Media.ExternalContentUri);

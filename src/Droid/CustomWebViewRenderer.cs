@@ -4,6 +4,8 @@ using Carousel.Droid;
 using Android.Webkit;
 using Android.Content;
 
+[assembly: ExportRenderer(typeof(Carousel.CustomWebView), typeof(CustomWebViewRenderer))]
+
 namespace Carousel.Droid
 {
     public class CustomWebViewRenderer : WebViewRenderer
