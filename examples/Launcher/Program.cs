@@ -59,8 +59,14 @@ while (!activity.IsFinishing && (line = Console.ReadLine()) != null)
         Console.WriteLine($"page received: {(input.Value == null ? "null" : string.Join(", ", (Android.Net.Uri[])input.Value))}");
         input = null;
     }
-    Console.Write(CookieManager.Instance.Flushes > flushes ? "cookies flushed\n" : "");
-    Console.Write(activity.IsFinishing ? "activity finished\n" : "");
+    if (CookieManager.Instance.Flushes > flushes)
+    {
+        Console.WriteLine("cookies flushed");
+    }
+    if (activity.IsFinishing)
+    {
+        Console.WriteLine("activity finished");
+    }
 }
 
 // Android hands a URL to the app only when one of MainActivity's intent filters takes its scheme and host.
@@ -68,7 +74,10 @@ static bool Routed(string url)
 {
     var routed = Uri.TryCreate(url, UriKind.Absolute, out var uri) && typeof(MainActivity).GetCustomAttributes<IntentFilterAttribute>()
         .Any(filter => filter.Actions.Contains(Intent.ActionView) && filter.DataScheme == uri.Scheme && filter.DataHost == uri.Host);
-    Console.Write(routed ? "" : $"left to the browser: {url}\n");
+    if (!routed)
+    {
+        Console.WriteLine($"left to the browser: {url}");
+    }
     return routed;
 }
 

@@ -146,7 +146,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public void SetElement(WebView element)
         {
-            OnElementChanged(new ElementChangedEventArgs<WebView>(Element, Element = element));
+            var oldElement = Element;
+            Element = element;
+            OnElementChanged(new ElementChangedEventArgs<WebView>(oldElement, element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<WebView> e)
