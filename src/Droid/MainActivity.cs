@@ -49,8 +49,7 @@ namespace Carousel.Droid
             Xamarin.Forms.Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
         }
         
-        // Only one callback is held; a new call replaces it. Start failures are swallowed, leaving
-        // the callback set.
+        // Only one callback is held; a new call replaces it. A start failure answers it as cancelled.
         public void StartActivity(Android.Content.Intent intent, int requestCode, Action<int, Android.App.Result, Android.Content.Intent> resultCallback)
         {
             try
@@ -58,7 +57,7 @@ namespace Carousel.Droid
                 _resultCallback = resultCallback;
                 StartActivityForResult(intent, requestCode);
             }
-            catch (System.Exception) { }
+            catch (System.Exception) { OnActivityResult(requestCode, Result.Canceled, null); }
         }
 
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Android.Content.Intent data)

@@ -125,7 +125,7 @@ namespace Android.App
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
-            StartedIntent = intent;
+            StartedIntent = intent.ResolveActivity(PackageManager) != null ? intent : throw new ActivityNotFoundException();
             StartedRequestCode = requestCode;
         }
     }
@@ -139,6 +139,10 @@ namespace Android.Content
     }
 
     public class ComponentName
+    {
+    }
+
+    public class ActivityNotFoundException : Exception
     {
     }
 
@@ -206,7 +210,7 @@ namespace Android.Content.PM
     public class PackageManager
     {
         // The intent actions that the installed apps handle.
-        public ISet<string> HandledActions { get; } = new HashSet<string>();
+        public ISet<string> HandledActions { get; } = new HashSet<string> { Intent.ActionChooser };
     }
 }
 
@@ -272,7 +276,6 @@ namespace Android.Webkit
         public void LoadUrl(string url)
         {
             history.Add(url);
-            WebViewClient?.OnPageFinished(this, url);
         }
 
         public void GoBack()
@@ -280,7 +283,6 @@ namespace Android.Webkit
             if (history.Count > 1)
             {
                 history.RemoveAt(history.Count - 1);
-                WebViewClient?.OnPageFinished(this, Url);
             }
         }
 

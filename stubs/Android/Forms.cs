@@ -70,15 +70,13 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Platform.Android
 {
-    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    public class ElementChangedEventArgs<TElement> : EventArgs
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        public ElementChangedEventArgs(TElement newElement)
         {
-            OldElement = oldElement;
             NewElement = newElement;
         }
 
-        public TElement OldElement { get; }
         public TElement NewElement { get; }
     }
 
@@ -146,9 +144,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public void SetElement(WebView element)
         {
-            var oldElement = Element;
             Element = element;
-            OnElementChanged(new ElementChangedEventArgs<WebView>(oldElement, element));
+            OnElementChanged(new ElementChangedEventArgs<WebView>(element));
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<WebView> e)

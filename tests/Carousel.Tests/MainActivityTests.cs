@@ -97,6 +97,9 @@ namespace Carousel.Tests
             activity.AnswerActivity(Result.Canceled, null);
             Assert.True(cancelled.Answered);
             Assert.Null(cancelled.Value);
+
+            activity.PackageManager.HandledActions.Clear();
+            Assert.True(WebView(activity).TapFileInput().Answered);
         }
 
         [Fact]
@@ -111,7 +114,7 @@ namespace Carousel.Tests
             Assert.Empty(Offered(activity));
 
             var withoutCameraApp = Start(cameraAccess: true);
-            withoutCameraApp.PackageManager.HandledActions.Clear();
+            withoutCameraApp.PackageManager.HandledActions.Remove(MediaStore.ActionImageCapture);
             WebView(withoutCameraApp).TapFileInput();
             Assert.Empty(Offered(withoutCameraApp));
         }
