@@ -5,35 +5,35 @@ namespace Carousel
 {
 	public partial class App : global::Xamarin.Forms.Application
 	{
-		MainPage webView;
+		MainPage mainPage;
 		
 		public App ()
 		{
 			InitializeComponent ();
 			
-			webView = new MainPage () {
+			mainPage = new MainPage () {
 				Title = "Carousel"
 			};
 			
 			// Only iOS gets a navigation bar with a Back item; elsewhere the hardware back button
 			// covers this.
 			MainPage = Device.RuntimePlatform == "iOS"
-				? new NavigationPage (webView) {
+				? new NavigationPage (mainPage) {
 					BarBackgroundColor = Color.FromHex ("#101010"),
 					BarTextColor = Color.White,
 					ToolbarItems = {
 						new ToolbarItem ("Back", "", () => {
 							// This moves back in browser history, not the page stack.
-							webView.Browser.GoBack ();
+							mainPage.Browser.GoBack ();
 						}, ToolbarItemOrder.Default)
 					}
 				}
-				: (Page)webView;
+				: (Page)mainPage;
 		}
 		
 		protected override void OnAppLinkRequestReceived (Uri uri)
 		{
-			webView.Browser.Source = uri.AbsoluteUri;
+			mainPage.Browser.Source = uri.AbsoluteUri;
 			base.OnAppLinkRequestReceived (uri);
 		}
 		
