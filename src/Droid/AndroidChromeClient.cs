@@ -72,7 +72,7 @@ namespace Carousel.Droid
         private bool CheckCameraPermissions(MainActivity appActivity)
         {
             // Both camera and storage read access are required.
-            return appActivity.CheckPermission(Android.Manifest.Permission.Camera) && appActivity.CheckPermission(Android.Manifest.Permission.ReadExternalStorage); ;
+            return appActivity.CheckPermission(Android.Manifest.Permission.Camera) && appActivity.CheckPermission(Android.Manifest.Permission.ReadExternalStorage);
         }
 
         public void BuildFileChooserIntent(MainActivity appActivity)
@@ -96,7 +96,7 @@ namespace Carousel.Droid
                     try
                     {
                         // build file name for cached image on the OS for populating the image message.
-                        string imageFileName = $"{"UserProfile"}_{System.DateTime.Now.ToString("yyyyMMddHHmmss")}.jpg";
+                        string imageFileName = $"UserProfile_{System.DateTime.Now.ToString("yyyyMMddHHmmss")}.jpg";
                         // Mkdir creates only the last directory level.
                         Java.IO.File storageDir = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures);
                         if (!storageDir.Exists())
